@@ -24,8 +24,7 @@ public sealed class ProjectRegistryReader
 			return false;
 		}
 
-		var key = ProjectRegistryCacheKeys.Project(projectSlug.Trim());
-		var project = await cacheProvider.GetAsync<ProjectRegistryCache>(key);
+		var project = await cacheProvider.GetAsync<ProjectRegistryCache>(ProjectRegistryCacheKeys.Project(projectSlug.Trim()));
 		return project is not null && IsActiveStatus(project.Status);
 	}
 
